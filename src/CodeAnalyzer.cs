@@ -212,7 +212,7 @@ namespace Converter {
 		/// call runs, which is why it is cleared at the end. Only top-level namespace declarations
 		/// are visited, so types outside a namespace produce nothing.
 		/// </summary>
-		public void MakeCode(CompilationUnit code, CSharpParsedFile file) {
+		public void MakeCode(SyntaxTree code, CSharpUnresolvedFile file) {
 			lock(compilation) {
 				resolver = new CSharpAstResolver(compilation, code, file);
 				foreach(AstNode child in code.Children) {
@@ -805,7 +805,7 @@ namespace Converter {
 			StreamWriter oldOutput = output;
 			output = currentClass.Code;
 			ResolveResult member = resolver.Resolve(code);
-			IProperty property = (member as MemberResolveResult).Member as DefaultResolvedProperty;
+			DefaultResolvedProperty property = (member as MemberResolveResult).Member as DefaultResolvedProperty;
 			int id = currentClass[property];
 			if(code.Getter != Accessor.Null) {
 				indent(level);
@@ -864,6 +864,129 @@ namespace Converter {
 				}
 			}
 			output.Write(";");
+		}
+		/// <summary>
+		/// Writes one statement; the caller has indented its first line. A block ends with "}" and
+		/// no line break. Returns false for a missing body (an auto-property accessor, an abstract
+		/// method), which is written as "{}".
+		/// </summary>
+		private bool makeStatement(Statement code, int level = 0) {
+			if(code.IsNull) {
+				output.Write("{}");
+				return false;
+			} else if(code is BlockStatement) {
+				output.WriteLine("{");
+				foreach(Statement statement in (code as BlockStatement).Statements) {
+					indent(level + 1);
+					makeStatement(statement, level + 1);
+					output.WriteLine();
+				}
+				indent(level);
+				output.Write("}");
+			} else if(code is EmptyStatement) {
+				output.Write(";");
+			} else if(code is ExpressionStatement) {
+				makeExpression((code as ExpressionStatement).Expression);
+				output.Write(";");
+			} else if(code is VariableDeclarationStatement) {
+				makeVariable(code as VariableDeclarationStatement, level);
+			} else if(code is ReturnStatement) {
+				output.Write("return");
+				if(!(code as ReturnStatement).Expression.IsNull) {
+					output.Write(" ");
+					makeExpression((code as ReturnStatement).Expression);
+				}
+				output.Write(";");
+			} else if(code is IfElseStatement) {
+				output.Write("if(");
+				makeExpression((code as IfElseStatement).Condition);
+				output.Write(") ");
+				makeStatement((code as IfElseStatement).TrueStatement, level);
+				if(!(code as IfElseStatement).FalseStatement.IsNull) {
+					outputStatementSeparator((code as IfElseStatement).TrueStatement, level);
+					output.Write("else ");
+					makeStatement((code as IfElseStatement).FalseStatement, level);
+				}
+			} else if(code is WhileStatement) {
+				output.Write("while(");
+				makeExpression((code as WhileStatement).Condition);
+				output.Write(") ");
+				makeStatement((code as WhileStatement).EmbeddedStatement, level);
+			} else if(code is DoWhileStatement) {
+				output.Write("do ");
+				makeStatement((code as DoWhileStatement).EmbeddedStatement, level);
+				outputStatementSeparator((code as DoWhileStatement).EmbeddedStatement, level);
+				output.Write("while(");
+				makeExpression((code as DoWhileStatement).Condition);
+				output.Write(");");
+			} else if(code is ForStatement) {
+				ForStatement forStatement = code as ForStatement;
+				output.Write("for(");
+				if(forStatement.Initializers.FirstOrNullObject() is VariableDeclarationStatement) {
+					makeVariable(forStatement.Initializers.First() as VariableDeclarationStatement, level);
+				} else {
+					outputStatementExpressions(forStatement.Initializers);
+					output.Write(";");
+				}
+				if(!forStatement.Condition.IsNull) {
+					output.Write(" ");
+					makeExpression(forStatement.Condition);
+				}
+				output.Write("; ");
+				outputStatementExpressions(forStatement.Iterators);
+				output.Write(") ");
+				makeStatement(forStatement.EmbeddedStatement, level);
+			} else if(code is BreakStatement) {
+				output.Write("break;");
+			} else if(code is ContinueStatement) {
+				output.Write("continue;");
+			} else if(code is SwitchStatement) {
+				output.Write("switch(");
+				makeExpression((code as SwitchStatement).Expression);
+				output.WriteLine(") {");
+				foreach(SwitchSection section in (code as SwitchStatement).SwitchSections) {
+					foreach(CaseLabel label in section.CaseLabels) {
+						indent(level + 1);
+						if(label.Expression.IsNull) {
+							output.WriteLine("default:");
+						} else {
+							output.Write("case ");
+							makeExpression(label.Expression);
+							output.WriteLine(":");
+						}
+					}
+					foreach(Statement statement in section.Statements) {
+						indent(level + 2);
+						makeStatement(statement, level + 2);
+						output.WriteLine();
+					}
+				}
+				indent(level);
+				output.Write("}");
+			} else if(code is ThrowStatement) {
+				output.Write("throw ");
+				makeExpression((code as ThrowStatement).Expression);
+				output.Write(";");
+			} else if(code is TryCatchStatement) {
+				output.Write("try ");
+				makeStatement((code as TryCatchStatement).TryBlock, level);
+				foreach(CatchClause clause in (code as TryCatchStatement).CatchClauses) {
+					output.Write(" catch");
+					if(clause.VariableName.Length > 0) {
+						output.Write("(" + clause.VariableName + ")");
+					}
+					output.Write(" ");
+					makeStatement(clause.Body, level);
+				}
+				if(!(code as TryCatchStatement).FinallyBlock.IsNull) {
+					output.Write(" finally ");
+					makeStatement((code as TryCatchStatement).FinallyBlock, level);
+				}
+			} else {
+				output.Write("/*" + code.GetType().Name + "*/");
+				Program.PrintError("error: Unsupported statement: " + code.GetType().Name, resolver.UnresolvedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
+			}
+			return true;
 		}
 		#endregion
 		#region Makers Expression
@@ -985,14 +1108,14 @@ namespace Converter {
 						}
 					} else {
 						output.Write("/*" + (resolved as MemberResolveResult).Member.EntityType.ToString() + "*/");
-						Program.PrintError("error: Unsupported entity type: " + (resolved as MemberResolveResult).Member.EntityType.ToString(), resolver.ParsedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
+						Program.PrintError("error: Unsupported entity type: " + (resolved as MemberResolveResult).Member.EntityType.ToString(), resolver.UnresolvedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
 					}
 				} else if(resolved is LocalResolveResult) {
 					output.Write(GetMemberName(resolved, null, code, true));
 					return;
 				} else {
 					output.Write("/*" + resolved.GetType().Name + "*/");
-					Program.PrintError("error: Unsupported resolve result: " + resolved.GetType().Name, resolver.ParsedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
+					Program.PrintError("error: Unsupported resolve result: " + resolved.GetType().Name, resolver.UnresolvedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
 				}
 			} else if(code is ArrayCreateExpression) {
 				// Arrays are built as new System.Array(0, [dimension lengths], [elements]). With
@@ -1068,23 +1191,23 @@ namespace Converter {
 						}
 					case UnaryOperatorType.Dereference: {
 							output.Write("/*UNSUPPORTED OPERATOR*/");
-							Program.PrintError("error: Unsupported unary operator: " + (code as UnaryOperatorExpression).Operator.GetType().Name, resolver.ParsedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
+							Program.PrintError("error: Unsupported unary operator: " + (code as UnaryOperatorExpression).Operator.GetType().Name, resolver.UnresolvedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
 							break;
 						}
 					case UnaryOperatorType.AddressOf: {
 							output.Write("/*UNSUPPORTED OPERATOR*/");
-							Program.PrintError("error: Unsupported unary operator: " + (code as UnaryOperatorExpression).Operator.GetType().Name, resolver.ParsedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
+							Program.PrintError("error: Unsupported unary operator: " + (code as UnaryOperatorExpression).Operator.GetType().Name, resolver.UnresolvedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
 							break;
 						}
 					case UnaryOperatorType.Await: {
 							output.Write("/*UNSUPPORTED OPERATOR*/");
-							Program.PrintError("error: Unsupported unary operator: " + (code as UnaryOperatorExpression).Operator.GetType().Name, resolver.ParsedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
+							Program.PrintError("error: Unsupported unary operator: " + (code as UnaryOperatorExpression).Operator.GetType().Name, resolver.UnresolvedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
 							break;
 						}
 					case UnaryOperatorType.Any:
 					default: {
 							output.Write("/*UNKNOWN OPEARATOR*/");
-							Program.PrintError("error: Unknown unary operator: " + (code as BinaryOperatorExpression).Operator.GetType().Name, resolver.ParsedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
+							Program.PrintError("error: Unknown unary operator: " + (code as BinaryOperatorExpression).Operator.GetType().Name, resolver.UnresolvedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
 							break;
 						}
 					}
@@ -1098,7 +1221,7 @@ namespace Converter {
 				switch((code as BinaryOperatorExpression).Operator) {
 					case BinaryOperatorType.NullCoalescing: {
 							output.Write("/*UNSUPPORTED OPERATOR*/");
-							Program.PrintError("error: Unsupported binary operator: " + (code as BinaryOperatorExpression).Operator.GetType().Name, resolver.ParsedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
+							Program.PrintError("error: Unsupported binary operator: " + (code as BinaryOperatorExpression).Operator.GetType().Name, resolver.UnresolvedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
 							break;
 						}
 					case BinaryOperatorType.BitwiseAnd: {
@@ -1176,7 +1299,7 @@ namespace Converter {
 					case BinaryOperatorType.Any:
 					default: {
 							output.Write("/*UNKNOWN OPEARATOR*/");
-							Program.PrintError("error: Unknown binary operator: " + (code as BinaryOperatorExpression).Operator.GetType().Name, resolver.ParsedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
+							Program.PrintError("error: Unknown binary operator: " + (code as BinaryOperatorExpression).Operator.GetType().Name, resolver.UnresolvedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
 							break;
 						}
 					}
@@ -1291,7 +1414,7 @@ namespace Converter {
 						case AssignmentOperatorType.Any:
 						default: {
 								output.Write("/*UNKNOWN OPEARATOR*/");
-								Program.PrintError("error: Unknown assignment operator: " + (code as BinaryOperatorExpression).Operator.GetType().Name, resolver.ParsedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
+								Program.PrintError("error: Unknown assignment operator: " + (code as BinaryOperatorExpression).Operator.GetType().Name, resolver.UnresolvedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
 								break;
 							}
 					}
@@ -1350,7 +1473,7 @@ namespace Converter {
 						case AssignmentOperatorType.Any:
 						default: {
 								output.Write("/*UNKNOWN OPEARATOR*/");
-								Program.PrintError("error: Unknown assignment operator: " + (code as BinaryOperatorExpression).Operator.GetType().Name, resolver.ParsedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
+								Program.PrintError("error: Unknown assignment operator: " + (code as BinaryOperatorExpression).Operator.GetType().Name, resolver.UnresolvedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
 								break;
 							}
 					}
@@ -1376,7 +1499,7 @@ namespace Converter {
 			} else {
 				indent(level);
 				output.Write("/*" + code.GetType().Name + "*/");
-				Program.PrintError("error: Unsupported expression: " + code.GetType().Name, resolver.ParsedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
+				Program.PrintError("error: Unsupported expression: " + code.GetType().Name, resolver.UnresolvedFile.FileName, code.StartLocation.Line, code.StartLocation.Column);
 			}
 		}
 		#endregion
@@ -1387,6 +1510,32 @@ namespace Converter {
 		private void indent(int level) {
 			for(int n = 0; n < level; n++) {
 				output.Write("\t");
+			}
+		}
+		/// <summary>
+		/// Ends an embedded statement before the "else" or "while" that follows it: a block is
+		/// followed by a space, any other statement by a new line at the same level.
+		/// </summary>
+		private void outputStatementSeparator(Statement code, int level) {
+			if(code is BlockStatement) {
+				output.Write(" ");
+			} else {
+				output.WriteLine();
+				indent(level);
+			}
+		}
+		/// <summary>
+		/// Writes the expressions of a for statement's initializers or iterators, comma separated.
+		/// </summary>
+		private void outputStatementExpressions(AstNodeCollection<Statement> statements) {
+			bool isFirstStatement = true;
+			foreach(Statement statement in statements) {
+				if(!isFirstStatement) {
+					output.Write(", ");
+				} else {
+					isFirstStatement = false;
+				}
+				makeExpression((statement as ExpressionStatement).Expression);
 			}
 		}
 		private void outputGetter(ResolveResult member, string name, Expression code = null) {
@@ -1505,14 +1654,14 @@ namespace Converter {
 			// warning marks that the choice among them may be wrong.
 			if(resolved is MethodGroupResolveResult && (resolved as MethodGroupResolveResult).Methods.Count() > 1) {
 				output.Write("/*POTENTIALLY INACCURATE REFERENCE*/");
-				Program.PrintError("warning: Potentially inaccurate reference: " + (resolved as MethodGroupResolveResult).MethodName, resolver == null ? null : resolver.ParsedFile.FileName, code == null ? -1 : code.StartLocation.Line, code == null ? -1 : code.StartLocation.Column);
+				Program.PrintError("warning: Potentially inaccurate reference: " + (resolved as MethodGroupResolveResult).MethodName, resolver == null ? null : resolver.UnresolvedFile.FileName, code == null ? -1 : code.StartLocation.Line, code == null ? -1 : code.StartLocation.Column);
 			}
 			ResolveResult target = (resolved is MethodGroupResolveResult) ? (resolved as MethodGroupResolveResult).TargetResult : ((resolved is CSharpInvocationResolveResult && (resolved as CSharpInvocationResolveResult).Member is IMethod && ((resolved as CSharpInvocationResolveResult).Member as IMethod).IsConstructor) ? resolved : ((resolved is MemberResolveResult) ? (resolved as MemberResolveResult).TargetResult : ((resolved is ArrayAccessResolveResult) ? (resolved as ArrayAccessResolveResult).Array : null)));
 			if(target == null) {
 				if(resolved is MemberResolveResult) {
 					return GetSafeName((resolved as MemberResolveResult).Member.Namespace) + "." + GetSafeName("__static__" + GetUnnestedName((resolved as MemberResolveResult).Type));
 				} else {
-					Program.PrintError("error: Unable to reference: " + resolved.GetType().Name, resolver == null ? null : resolver.ParsedFile.FileName, code == null ? -1 : code.StartLocation.Line, code == null ? -1 : code.StartLocation.Column);
+					Program.PrintError("error: Unable to reference: " + resolved.GetType().Name, resolver == null ? null : resolver.UnresolvedFile.FileName, code == null ? -1 : code.StartLocation.Line, code == null ? -1 : code.StartLocation.Column);
 					return "/*CANNOT REFERENCE*/";
 				}
 			} else {
@@ -1538,7 +1687,7 @@ namespace Converter {
 				foreach(IMethod m in (method as MethodGroupResolveResult).Methods) {
 					return m;
 				}
-				Program.PrintError("warning: Reference may be inaccurate: " + method.GetType().Name, resolver == null ? null : resolver.ParsedFile.FileName, code == null ? -1 : code.StartLocation.Line, code == null ? -1 : code.StartLocation.Column);
+				Program.PrintError("warning: Reference may be inaccurate: " + method.GetType().Name, resolver == null ? null : resolver.UnresolvedFile.FileName, code == null ? -1 : code.StartLocation.Line, code == null ? -1 : code.StartLocation.Column);
 			} else if(method is MemberResolveResult) {
 				return (method as MemberResolveResult).Member as IMethod;
 			}
@@ -1603,7 +1752,7 @@ namespace Converter {
 				iMember = (member as MemberResolveResult).Member;
 			}
 			if(targetResult == null || iMember == null) {
-				Program.PrintError("error: Unable to reference: " + member.GetType().Name, resolver == null ? null : resolver.ParsedFile.FileName, code == null ? -1 : code.StartLocation.Line, code == null ? -1 : code.StartLocation.Column);
+				Program.PrintError("error: Unable to reference: " + member.GetType().Name, resolver == null ? null : resolver.UnresolvedFile.FileName, code == null ? -1 : code.StartLocation.Line, code == null ? -1 : code.StartLocation.Column);
 				return "/*CANNOT REFERENCE*/";
 			} else {
 				if(iMember is IMethod) {

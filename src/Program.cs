@@ -44,7 +44,7 @@ namespace Converter
 			var parser = new CSharpParser();
 			var projectContent = new CSharpProjectContent();
 
-			var parsed = new List<CompilationUnit>(args.Length - 1);
+			var parsed = new List<SyntaxTree>(args.Length - 1);
 
 			// Every argument except the last is an input file; the last is the output.
 			for (int i = 0; i < args.Length-1; i++)
@@ -58,8 +58,8 @@ namespace Converter
 
 			var compilation = projectContent.CreateCompilation();
 			MethodDeclaration mainMethod = null;
-			CompilationUnit mainCompilationUnit = null;
-			CSharpParsedFile mainCsFile = null;
+			SyntaxTree mainCompilationUnit = null;
+			CSharpUnresolvedFile mainCsFile = null;
 			// The first static method named Main, in argument order, becomes the entry point; any
 			// later ones are ignored.
 			foreach (var compilationUnit in parsed)
@@ -69,7 +69,7 @@ namespace Converter
 				{
 					mainMethod = method;
 					mainCompilationUnit = compilationUnit;
-					mainCsFile = projectContent.GetFile(mainCompilationUnit.FileName) as CSharpParsedFile;
+					mainCsFile = projectContent.GetFile(mainCompilationUnit.FileName) as CSharpUnresolvedFile;
 					break;
 				}
 			}
@@ -82,11 +82,16 @@ namespace Converter
 					var analyzer = new CodeAnalyzer(compilation);
 					foreach (var compilationUnit in parsed)
 					{
-						analyzer.MakeCode(compilationUnit, projectContent.GetFile(compilationUnit.FileName) as CSharpParsedFile);
+						analyzer.MakeCode(compilationUnit, projectContent.GetFile(compilationUnit.FileName) as CSharpUnresolvedFile);
 					}
 					// All class code is written before the entry call, so that call runs after
 					// every definition exists.
 					analyzer.Write(outputFile);
+					// The runtime comes after the class code, whose "var System" would replace it.
+					using (var runtime = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("runtime.js")))
+					{
+						outputFile.Write(runtime.ReadToEnd());
+					}
 					
 					if (mainMethod == null)
 					{
@@ -112,7 +117,6 @@ namespace Converter
 
 					outputFile.Flush();
 					file.Flush();
-					file.Close();
 					return 0;
 				}
 			}

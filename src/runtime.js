@@ -1,0 +1,24 @@
+// The runtime of cs2js: what the converted code calls and the converter does not write. Program
+// writes it into every output, after the class code and before the call of Main.
+var System = System || {};
+/**
+ * An array of one or more dimensions: the overload id (ignored), the length of each dimension,
+ * then, optionally, the elements in order. Several dimensions are laid out row by row.
+ */
+System.Array = function(overload, lengths, elements) {
+	var values = elements || [];
+	function index(indexes, from) {
+		var position = 0;
+		for(var d = 0; d < lengths.length; d++) {
+			position = position * lengths[d] + indexes[from + d];
+		}
+		return position;
+	}
+	this.__array_get = function() {
+		var value = values[index(arguments, 0)];
+		return value === undefined ? null : value;
+	};
+	this.__array_set = function(value) {
+		values[index(arguments, 1)] = value;
+	};
+};
