@@ -318,8 +318,6 @@ namespace Converter {
 		/// is dropped.
 		/// </summary>
 		private void makeField(FieldDeclaration code, int level = 0) {
-			// currentStaticOrConst is left set after this member. GetReference and makeIndexer
-			// read it later.
 			currentStaticOrConst = (code.Modifiers & (Modifiers.Static | Modifiers.Const)) != 0;
 			StreamWriter oldOutput = output;
 			output = currentStaticOrConst ? currentClass.StaticCode : currentClass.Code;
@@ -524,9 +522,9 @@ namespace Converter {
 			output = oldOutput;
 		}
 		/// <summary>
-		/// Emits nothing. It records the parameter list of the delegate under its reflection name,
-		/// so that events of that delegate type can write matching parameter lists. The delegate
-		/// must be declared before the events that use it in the same class.
+		/// Emits nothing. It records the parameter list of the delegate under its reflection name in
+		/// the class that declares it. Events take the parameters from the delegate type itself,
+		/// wherever it is declared.
 		/// </summary>
 		private void makeDelegate(DelegateDeclaration code, int level = 0) {
 			ResolveResult member = resolver.Resolve(code);
@@ -708,9 +706,11 @@ namespace Converter {
 				}
 				output.WriteLine("{");
 				indent(level + 1);
+				// Removal deletes one occurrence of the handler at its indexOf position, and
+				// nothing when the handler is absent.
+				output.Write("if(" + GetReference(resolver.Resolve(event1), event1));
+				output.Write(".__eventHandler__" + (declarationName ?? event1.Name) + ".indexOf(value) >= 0) ");
 				output.Write(GetReference(resolver.Resolve(event1), event1));
-				// Removal deletes one occurrence of the handler at its indexOf position. If the
-				// handler is absent, indexOf gives -1 and splice(-1, 1) removes the last handler.
 				output.Write(".__eventHandler__" + (declarationName ?? event1.Name) + ".splice(");
 				output.Write(GetReference(resolver.Resolve(event1), event1));
 				output.WriteLine(".__eventHandler__" + (declarationName ?? event1.Name) + ".indexOf(value), 1);");
@@ -728,9 +728,7 @@ namespace Converter {
 				} else {
 					output.Write("this." + (declarationName ?? event1.Name) + " = function(");
 				}
-				// Needs the delegate type to have been recorded by makeDelegate in this same
-				// class. Otherwise the dictionary lookup throws.
-				IVariable[] param = currentClass.Delegates[(resolver.Resolve(code.ReturnType) as TypeResolveResult).Type.ReflectionName];
+				IVariable[] param = (resolver.Resolve(code.ReturnType) as TypeResolveResult).Type.GetDelegateInvokeMethod().Parameters.ToArray();
 				outputArguments(param);
 				output.WriteLine(") {");
 				indent(level + 1);
@@ -748,6 +746,8 @@ namespace Converter {
 				if(!currentStaticOrConst) {
 					output.WriteLine(";");
 				}
+				// The next declarator of a static event is a new entry of the object literal.
+				isFirstAccess = !currentStaticOrConst;
 			}
 			
 			output = oldOutput;
@@ -798,10 +798,10 @@ namespace Converter {
 		}
 		/// <summary>
 		/// Indexers are written as __indexer_get__&lt;id&gt; and __indexer_set__&lt;id&gt;, where
-		/// the id comes from the class's overload table. The form depends on currentStaticOrConst,
-		/// which is left over from the previous member.
+		/// the id comes from the class's overload table. An indexer is never static.
 		/// </summary>
 		private void makeIndexer(IndexerDeclaration code, int level = 0) {
+			currentStaticOrConst = false;
 			StreamWriter oldOutput = output;
 			output = currentClass.Code;
 			ResolveResult member = resolver.Resolve(code);
@@ -1066,9 +1066,11 @@ namespace Converter {
 				} else {
 					if(code.Parent is AssignmentExpression && (code.Parent as AssignmentExpression).Left == code) {
 						output.Write(GetReference(resolved, code));
-						output.Write((code as IdentifierExpression).Identifier);
-						return;
+						output.Write(".__indexer_set__" + getIndexerId(resolved));
+					} else {
+						outputGetter(resolved, null, code);
 					}
+					return;
 				}
 			} else if(code is InvocationExpression) {
 				CSharpInvocationResolveResult resolved = resolver.Resolve(code) as CSharpInvocationResolveResult;
@@ -1097,7 +1099,7 @@ namespace Converter {
 						// A property read becomes a __get__ call. A property that is the direct
 						// child of an assignment yields ".__set__name", and the assignment branch
 						// supplies the argument list.
-						if(code.Parent is AssignmentExpression) {
+						if(code.Parent is AssignmentExpression && (code.Parent as AssignmentExpression).Left == code) {
 							output.Write(GetReference(resolved, code));
 							output.Write(".__set__");
 							output.Write(GetMemberName(resolved, null, code, true));
@@ -1345,7 +1347,7 @@ namespace Converter {
 					resolvedLeft = resolver.Resolve(left);
 					makeExpression(left);
 					output.Write("(");
-					string interiorName = (code is IdentifierExpression) ? (code as IdentifierExpression).Identifier : null;
+					string interiorName = (resolvedLeft is MemberResolveResult) ? (resolvedLeft as MemberResolveResult).Member.Name : null;
 					switch((code as AssignmentExpression).Operator) {
 						case AssignmentOperatorType.Assign: {
 								makeExpression(right);
@@ -1418,7 +1420,7 @@ namespace Converter {
 								break;
 							}
 					}
-					if(resolver.Resolve(left) is ArrayAccessResolveResult) {
+					if(left is IndexerExpression) {
 						outputArguments((left as IndexerExpression).Arguments, skipFirstComma: false);
 					}
 					output.Write(")");
@@ -1539,7 +1541,12 @@ namespace Converter {
 			}
 		}
 		private void outputGetter(ResolveResult member, string name, Expression code = null) {
-			if(member != null && member is MemberResolveResult) {
+			if(member is MemberResolveResult && (member as MemberResolveResult).Member.EntityType == EntityType.Indexer) {
+				output.Write(GetReference(member, code));
+				output.Write(".__indexer_get__" + getIndexerId(member) + "(");
+				outputArguments((code as IndexerExpression).Arguments, true);
+				output.Write(")");
+			} else if(member != null && member is MemberResolveResult) {
 				output.Write(GetReference(member, code));
 				output.Write(".__get__");
 				output.Write(name);
@@ -1616,6 +1623,13 @@ namespace Converter {
 		#endregion
 		#region Helpers
 		/// <summary>
+		/// The id that makeIndexer gives an indexer, from the table of the class that declares it.
+		/// </summary>
+		private int getIndexerId(ResolveResult indexer) {
+			IMember member = (indexer as MemberResolveResult).Member;
+			return codeStructure[member.Namespace][GetRealName(member.DeclaringType)][member.MemberDefinition as DefaultResolvedProperty];
+		}
+		/// <summary>
 		/// Switches on the enum's name. KnownTypeCode.None, and any type not listed, gives "null".
 		/// </summary>
 		private string getDefaultValue(KnownTypeCode typeCode = KnownTypeCode.None) {
@@ -1659,7 +1673,12 @@ namespace Converter {
 			ResolveResult target = (resolved is MethodGroupResolveResult) ? (resolved as MethodGroupResolveResult).TargetResult : ((resolved is CSharpInvocationResolveResult && (resolved as CSharpInvocationResolveResult).Member is IMethod && ((resolved as CSharpInvocationResolveResult).Member as IMethod).IsConstructor) ? resolved : ((resolved is MemberResolveResult) ? (resolved as MemberResolveResult).TargetResult : ((resolved is ArrayAccessResolveResult) ? (resolved as ArrayAccessResolveResult).Array : null)));
 			if(target == null) {
 				if(resolved is MemberResolveResult) {
-					return GetSafeName((resolved as MemberResolveResult).Member.Namespace) + "." + GetSafeName("__static__" + GetUnnestedName((resolved as MemberResolveResult).Type));
+					// A member's own declaration: "this" for an instance member, else the static
+					// object of the class that declares it.
+					if(!(resolved as MemberResolveResult).Member.IsStatic) {
+						return "this";
+					}
+					return GetSafeName((resolved as MemberResolveResult).Member.Namespace) + "." + GetSafeName("__static__" + GetRealName((resolved as MemberResolveResult).Member.DeclaringType));
 				} else {
 					Program.PrintError("error: Unable to reference: " + resolved.GetType().Name, resolver == null ? null : resolver.UnresolvedFile.FileName, code == null ? -1 : code.StartLocation.Line, code == null ? -1 : code.StartLocation.Column);
 					return "/*CANNOT REFERENCE*/";
