@@ -156,6 +156,12 @@ namespace Converter {
 								foreach(IMethod method in currentClass.Value.Constructors) {
 									int id = currentClass.Value[method];
 									indent(2);
+									// A call with no id, the implicit call of a derived class,
+									// runs the parameterless constructor.
+									if(method.Parameters.Count == 0) {
+										output.WriteLine("default:");
+										indent(2);
+									}
 									output.Write("case ");
 									output.Write(id);
 									output.WriteLine(":");
@@ -314,8 +320,7 @@ namespace Converter {
 		/// <summary>
 		/// Static and const fields become "name : value" entries in the static object literal,
 		/// which are separated by commas through FirstAccess. Instance fields become "this.name =
-		/// value;" statements. Only the first declarator is emitted, so in "int a, b;" the field b
-		/// is dropped.
+		/// value;" statements, one for each declarator.
 		/// </summary>
 		private void makeField(FieldDeclaration code, int level = 0) {
 			currentStaticOrConst = (code.Modifiers & (Modifiers.Static | Modifiers.Const)) != 0;
@@ -326,42 +331,45 @@ namespace Converter {
 				isFirstAccess = currentClass.FirstAccess;
 				currentClass.FirstAccess = false;
 			}
-			if(!isFirstAccess) {
-				output.WriteLine(",");
-			}
+			IEnumerator<VariableInitializer> varInit = code.Variables.GetEnumerator();
+			while(varInit.MoveNext()) {
+				if(!isFirstAccess) {
+					output.WriteLine(",");
+				}
 			
-			IEnumerator<VariableInitializer> varInit = code.Variables.GetEnumerator(); varInit.MoveNext();
-			string fieldName = varInit.Current.Name;
-			indent(level);
-			if(currentStaticOrConst) {
-				output.Write(fieldName + " : ");
-			} else {
-				output.Write("this." + fieldName + " = ");
-			}
+				string fieldName = varInit.Current.Name;
+				indent(level);
+				if(currentStaticOrConst) {
+					output.Write(fieldName + " : ");
+				} else {
+					output.Write("this." + fieldName + " = ");
+				}
 			
-			// With no initializer, a field gets a JavaScript default: false for bool, 0 for
-			// numeric types, and null otherwise.
-			if(varInit.Current.Initializer == Expression.Null) {
-				bool foundType = false;
-				foreach(AstNode child in code.Children) {
-					if(child is PrimitiveType) {
-						output.Write(getDefaultValue((child as PrimitiveType).KnownTypeCode));
-						foundType = true;
-						break;
+				// With no initializer, a field gets a JavaScript default: false for bool, 0 for
+				// numeric types, and null otherwise.
+				if(varInit.Current.Initializer == Expression.Null) {
+					bool foundType = false;
+					foreach(AstNode child in code.Children) {
+						if(child is PrimitiveType) {
+							output.Write(getDefaultValue((child as PrimitiveType).KnownTypeCode));
+							foundType = true;
+							break;
+						}
 					}
-				}
 				
-				if(!foundType) {
-					output.Write(getDefaultValue());
+					if(!foundType) {
+						output.Write(getDefaultValue());
+					}
+				} else {
+					makeExpression(varInit.Current.Initializer);
 				}
-			} else {
-				makeExpression(varInit.Current.Initializer);
+				if(!currentStaticOrConst) {
+					output.WriteLine(";");
+				}
+				// Each declarator of a static field is an entry of its own in the object literal.
+				isFirstAccess = !currentStaticOrConst;
 			}
 			varInit.Dispose();
-			
-			if(!currentStaticOrConst) {
-				output.WriteLine(";");
-			}
 			
 			output = oldOutput;
 		}
@@ -420,7 +428,7 @@ namespace Converter {
 			// argument to the name with the id.
 			string alternativeName = codeStructure[method];
 			if(alternativeName != null) {
-				if(!isFirstAccess) {
+				if(currentStaticOrConst) {
 					output.WriteLine(",");
 				}
 				indent(level);
@@ -449,6 +457,7 @@ namespace Converter {
 		/// are registered so that Write can dispatch on the overload id.
 		/// </summary>
 		private void makeConstructor(ConstructorDeclaration code, int level = 0) {
+			currentStaticOrConst = false;
 			StreamWriter oldOutput = output;
 			output = currentClass.Code;
 			indent(level);
@@ -1141,7 +1150,7 @@ namespace Converter {
 				// DerivedClassId. For example, with ids 6 and 3, "x is T" holds when 6 % 3 == 0.
 				TypeResolveResult type = resolver.Resolve((code as IsExpression).Type) as TypeResolveResult;
 				string ns = type.Type.Namespace;
-				string ts = type.Type.Name;
+				string ts = GetRealName(type.Type);
 				int id = codeStructure[ns][ts].DerivedClassId;
 				output.Write("(");
 				makeExpression((code as IsExpression).Expression);
@@ -1489,7 +1498,7 @@ namespace Converter {
 				CSharpInvocationResolveResult resolved1 = resolver.Resolve(code) as CSharpInvocationResolveResult;
 				output.Write(GetReference(resolved1, code));
 				string ns = resolved1.Type.Namespace;
-				string ts = resolved1.Type.Name;
+				string ts = GetRealName(resolved1.Type);
 				int overload = codeStructure[ns][ts][resolved1.Member.MemberDefinition as IMethod];
 				output.Write("(");
 				output.Write(overload);
@@ -1690,7 +1699,7 @@ namespace Converter {
 					return GetSafeName(target.Type.Namespace) + "." + GetSafeName(GetRealName(target.Type));
 				} else if(target is MemberResolveResult) {
 					return GetReference(target, code) + "." + GetSafeName((target as MemberResolveResult).Member.Name);
-				} else if(currentStaticOrConst || currentNamespace.Name != target.Type.Namespace || currentClass.Name != GetRealName(target.Type)) {
+				} else if(target is TypeResolveResult || currentStaticOrConst || currentNamespace.Name != target.Type.Namespace || currentClass.Name != GetRealName(target.Type)) {
 					return GetSafeName(target.Type.Namespace) + "." + GetSafeName("__static__" + GetRealName(target.Type));
 				} else {
 					return "this";
@@ -1726,8 +1735,8 @@ namespace Converter {
 				}
 			}
 			if(iMember != null && iMember is IMethod) {
-				if(overrides && currentClass != null) {
-					CodeStructure.Class from = currentClass;
+				if(overrides && (iMember as IMethod).IsOverride) {
+					CodeStructure.Class from = codeStructure[iMember.Namespace][GetRealName(iMember.DeclaringType)];
 					while(from.BaseType != null) {
 						from = from.BaseType;
 						

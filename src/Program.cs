@@ -108,7 +108,7 @@ namespace Converter
 
 						outputFile.Write(CodeAnalyzer.GetSafeName(method.Member.Namespace));
 						outputFile.Write(".__static__");
-						outputFile.Write(method.Member.DeclaringType.Name);
+						outputFile.Write(CodeAnalyzer.GetSafeName(CodeAnalyzer.GetRealName(method.Member.DeclaringType)));
 						outputFile.Write(".");
 						outputFile.Write(analyzer.GetMemberName(method));
 						// The entry point is passed a new System.Array built by the runtime.

@@ -66,12 +66,19 @@ namespace Converter.Tests
 		}
 
 		/// <summary>
-		/// Converts the sources and returns the elements of the array N.P.r, comma separated,
-		/// after Main ran.
+		/// The JavaScript expression of the first elements of the array N.P.r, comma separated.
+		/// </summary>
+		public static string Elements(int count)
+		{
+			return "Array.from({ length: " + count + " }, function(_, i) { return N.__static__P.r.__array_get(i); }).join()";
+		}
+
+		/// <summary>
+		/// Converts the sources and returns the elements of the array N.P.r after Main ran.
 		/// </summary>
 		public static string Results(int count, params string[] sources)
 		{
-			return Eval("Array.from({ length: " + count + " }, function(_, i) { return N.__static__P.r.__array_get(i); }).join()", sources);
+			return Eval(Elements(count), sources);
 		}
 	}
 }
