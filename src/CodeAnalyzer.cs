@@ -1061,7 +1061,7 @@ namespace Converter {
 				// yields only the reference plus ".__array_set", and the assignment branch appends
 				// "(value, indexes)".
 				if(resolved is ArrayAccessResolveResult) {
-					if(code.Parent is AssignmentExpression && (code.Parent as AssignmentExpression).Left == code) {
+					if(isAssigned(code)) {
 						output.Write(GetReference(resolved, code));
 						output.Write(".__array_set");
 						return;
@@ -1073,7 +1073,7 @@ namespace Converter {
 						return;
 					}
 				} else {
-					if(code.Parent is AssignmentExpression && (code.Parent as AssignmentExpression).Left == code) {
+					if(isAssigned(code)) {
 						output.Write(GetReference(resolved, code));
 						output.Write(".__indexer_set__" + getIndexerId(resolved));
 					} else {
@@ -1086,7 +1086,9 @@ namespace Converter {
 				indent(level);
 				// For a delegate invocation, the delegate variable or field is called, not its
 				// Invoke method.
-				if(resolved.IsDelegateInvocation) {
+				if(resolved.IsDelegateInvocation && resolved.TargetResult is LocalResolveResult) {
+					output.Write(GetMemberName(resolved.TargetResult, null, code, true));
+				} else if(resolved.IsDelegateInvocation) {
 					output.Write(GetReferenceAndName(resolved.TargetResult, code));
 				} else {
 					output.Write(GetReferenceAndName(resolved, code));
@@ -1108,13 +1110,13 @@ namespace Converter {
 						// A property read becomes a __get__ call. A property that is the direct
 						// child of an assignment yields ".__set__name", and the assignment branch
 						// supplies the argument list.
-						if(code.Parent is AssignmentExpression && (code.Parent as AssignmentExpression).Left == code) {
+						if(isAssigned(code)) {
 							output.Write(GetReference(resolved, code));
 							output.Write(".__set__");
 							output.Write(GetMemberName(resolved, null, code, true));
 							return;
 						} else {
-							outputGetter(resolved, GetMemberName(resolved, null, code, true));
+							outputGetter(resolved, GetMemberName(resolved, null, code, true), code);
 							return;
 						}
 					} else {
@@ -1159,6 +1161,19 @@ namespace Converter {
 				output.Write(" == 0)");
 			} else if(code is UnaryOperatorExpression) {
 				Expression left = (code as UnaryOperatorExpression).Expression;
+				// ++ and -- on a property, an indexer or an array element update through the
+				// setter, as += 1 and -= 1 do.
+				if(getIncrement(code) != null && hasAccessors(resolver.Resolve(left))) {
+					makeExpression(left);
+					output.Write("(");
+					outputGetter(resolver.Resolve(left), (resolver.Resolve(left) as MemberResolveResult)?.Member.Name, left);
+					output.Write(getIncrement(code));
+					if(left is IndexerExpression) {
+						outputArguments((left as IndexerExpression).Arguments, skipFirstComma: false);
+					}
+					output.Write(")");
+					return;
+				}
 				switch((code as UnaryOperatorExpression).Operator) {
 					case UnaryOperatorType.Not: {
 							output.Write("!");
@@ -1342,7 +1357,7 @@ namespace Converter {
 					//obj.__addEvent__ev(handlerExpr)
 					//obj.ev -= handlerExpr;
 					//obj.__removeEvent__ev(handlerExpr)
-					output.Write(GetReference(resolvedLeft, code));
+					output.Write(GetReference(resolvedLeft, left));
 					if((code as AssignmentExpression).Operator == AssignmentOperatorType.Add) {
 						output.Write(".__addEvent__");
 					} else if((code as AssignmentExpression).Operator == AssignmentOperatorType.Subtract) {
@@ -1352,7 +1367,7 @@ namespace Converter {
 					output.Write("(");
 					makeExpression(right);
 					output.Write(")");
-				} else if(resolvedLeft is ArrayAccessResolveResult || (resolvedLeft is MemberResolveResult && ((resolvedLeft as MemberResolveResult).Member.EntityType == EntityType.Indexer || (resolvedLeft as MemberResolveResult).Member.EntityType == EntityType.Property))) {
+				} else if(hasAccessors(resolvedLeft)) {
 					resolvedLeft = resolver.Resolve(left);
 					makeExpression(left);
 					output.Write("(");
@@ -1632,6 +1647,63 @@ namespace Converter {
 		#endregion
 		#region Helpers
 		/// <summary>
+		/// True for what is read and written through functions: a property, an indexer or an
+		/// array element.
+		/// </summary>
+		private static bool hasAccessors(ResolveResult resolved) {
+			return resolved is ArrayAccessResolveResult || (resolved is MemberResolveResult && ((resolved as MemberResolveResult).Member.EntityType == EntityType.Indexer || (resolved as MemberResolveResult).Member.EntityType == EntityType.Property));
+		}
+		/// <summary>
+		/// The change that ++ or -- makes, " + 1" or " - 1"; null for any other node.
+		/// </summary>
+		private static string getIncrement(AstNode code) {
+			if(code is UnaryOperatorExpression) {
+				switch((code as UnaryOperatorExpression).Operator) {
+					case UnaryOperatorType.Increment:
+					case UnaryOperatorType.PostIncrement:
+						return " + 1";
+					case UnaryOperatorType.Decrement:
+					case UnaryOperatorType.PostDecrement:
+						return " - 1";
+				}
+			}
+			return null;
+		}
+		/// <summary>
+		/// True where an expression is written as its setter: the left of an assignment, or the
+		/// operand of ++ or --.
+		/// </summary>
+		private static bool isAssigned(Expression code) {
+			return (code.Parent is AssignmentExpression && (code.Parent as AssignmentExpression).Left == code) || getIncrement(code.Parent) != null;
+		}
+		/// <summary>
+		/// The expression that a member access, a call or an index is made on; null for a plain
+		/// name.
+		/// </summary>
+		private static Expression getTargetExpression(AstNode code) {
+			if(code is InvocationExpression) {
+				code = (code as InvocationExpression).Target;
+			}
+			if(code is MemberReferenceExpression) {
+				return (code as MemberReferenceExpression).Target;
+			} else if(code is IndexerExpression) {
+				return (code as IndexerExpression).Target;
+			}
+			return null;
+		}
+		/// <summary>
+		/// Returns what makeExpression writes for an expression, without writing it.
+		/// </summary>
+		private string getExpressionText(Expression code) {
+			StreamWriter oldOutput = output;
+			output = new StreamWriter(new MemoryStream());
+			makeExpression(code);
+			output.Flush();
+			string text = output.Encoding.GetString((output.BaseStream as MemoryStream).ToArray());
+			output = oldOutput;
+			return text;
+		}
+		/// <summary>
 		/// The id that makeIndexer gives an indexer, from the table of the class that declares it.
 		/// </summary>
 		private int getIndexerId(ResolveResult indexer) {
@@ -1693,7 +1765,12 @@ namespace Converter {
 					return "/*CANNOT REFERENCE*/";
 				}
 			} else {
-				if(target is LocalResolveResult) {
+				// A value computed by the target expression (a call, a new object, a property, an
+				// element) is written as makeExpression writes that expression.
+				Expression targetExpression = getTargetExpression(code);
+				if(target != resolved && targetExpression != null && !(target is TypeResolveResult) && !(target is ThisResolveResult)) {
+					return getExpressionText(targetExpression);
+				} else if(target is LocalResolveResult) {
 					return (target as LocalResolveResult).Variable.Name;
 				} else if(target is CSharpInvocationResolveResult) {
 					return GetSafeName(target.Type.Namespace) + "." + GetSafeName(GetRealName(target.Type));
