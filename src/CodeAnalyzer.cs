@@ -1163,10 +1163,11 @@ namespace Converter {
 				Expression left = (code as UnaryOperatorExpression).Expression;
 				// ++ and -- on a property, an indexer or an array element update through the
 				// setter, as += 1 and -= 1 do.
-				if(getIncrement(code) != null && hasAccessors(resolver.Resolve(left))) {
+				ResolveResult resolvedOperand = resolver.Resolve(left);
+				if(getIncrement(code) != null && hasAccessors(resolvedOperand)) {
 					makeExpression(left);
 					output.Write("(");
-					outputGetter(resolver.Resolve(left), (resolver.Resolve(left) as MemberResolveResult)?.Member.Name, left);
+					outputGetter(resolvedOperand, (resolvedOperand as MemberResolveResult)?.Member.Name, left);
 					output.Write(getIncrement(code));
 					if(left is IndexerExpression) {
 						outputArguments((left as IndexerExpression).Arguments, skipFirstComma: false);
