@@ -157,8 +157,8 @@ namespace Converter {
 									int id = currentClass.Value[method];
 									indent(2);
 									// A call with no id, the implicit call of a derived class,
-									// runs the parameterless constructor.
-									if(method.Parameters.Count == 0) {
+									// runs the parameterless instance constructor.
+									if(method.Parameters.Count == 0 && !method.IsStatic) {
 										output.WriteLine("default:");
 										indent(2);
 									}
@@ -974,17 +974,26 @@ namespace Converter {
 				output.Write("}");
 			} else if(code is ThrowStatement) {
 				output.Write("throw ");
+				// A rethrow throws what its catch clause caught.
+				if((code as ThrowStatement).Expression.IsNull) {
+					output.Write(getCatchVariable(code.GetParent<CatchClause>()));
+				}
 				makeExpression((code as ThrowStatement).Expression);
 				output.Write(";");
 			} else if(code is TryCatchStatement) {
 				output.Write("try ");
 				makeStatement((code as TryCatchStatement).TryBlock, level);
+				// JavaScript has one catch and cs2js writes no type test, so only the first clause
+				// is written.
+				bool firstClause = true;
 				foreach(CatchClause clause in (code as TryCatchStatement).CatchClauses) {
-					output.Write(" catch");
-					if(clause.VariableName.Length > 0) {
-						output.Write("(" + clause.VariableName + ")");
+					if(!firstClause) {
+						output.Write(" /*" + clause.GetType().Name + "*/");
+						Program.PrintError("error: Unsupported statement: " + clause.GetType().Name, resolver.UnresolvedFile.FileName, clause.StartLocation.Line, clause.StartLocation.Column);
+						continue;
 					}
-					output.Write(" ");
+					firstClause = false;
+					output.Write(" catch(" + getCatchVariable(clause) + ") ");
 					makeStatement(clause.Body, level);
 				}
 				if(!(code as TryCatchStatement).FinallyBlock.IsNull) {
@@ -1100,7 +1109,12 @@ namespace Converter {
 			} else if(code is IdentifierExpression || code is MemberReferenceExpression) {
 				ResolveResult resolved = resolver.Resolve(code);
 				if(resolved is MethodGroupResolveResult) {
-					output.Write(GetReferenceAndName(resolved, code));
+					// An instance method as a value is bound to its object (see runtime.js).
+					if(!GetMethod(resolved, code).IsStatic) {
+						output.Write("System.__bind(" + GetReference(resolved, code) + ", \"" + GetMemberName(resolved, null, code, true) + "\")");
+					} else {
+						output.Write(GetReferenceAndName(resolved, code));
+					}
 					return;
 				} else if(resolved is MemberResolveResult) {
 					if((resolved as MemberResolveResult).Member.EntityType == EntityType.Field) {
@@ -1710,6 +1724,13 @@ namespace Converter {
 		private int getIndexerId(ResolveResult indexer) {
 			IMember member = (indexer as MemberResolveResult).Member;
 			return codeStructure[member.Namespace][GetRealName(member.DeclaringType)][member.MemberDefinition as DefaultResolvedProperty];
+		}
+		/// <summary>
+		/// The variable of a catch clause. A clause with none binds "__exception__", so that a
+		/// rethrow inside it can name it.
+		/// </summary>
+		private static string getCatchVariable(CatchClause clause) {
+			return clause.VariableName.Length > 0 ? clause.VariableName : "__exception__";
 		}
 		/// <summary>
 		/// Switches on the enum's name. KnownTypeCode.None, and any type not listed, gives "null".

@@ -22,3 +22,12 @@ System.Array = function(overload, lengths, elements) {
 		values[index(arguments, 1)] = value;
 	};
 };
+/**
+ * An instance method as a value: the method of the target, bound to it. Each object has method
+ * functions of its own, so the bound function is kept on the method, and the same method of the
+ * same object is always the same function (an event handler is removed as it was added).
+ */
+System.__bind = function(target, name) {
+	var method = target[name];
+	return method.__bound || (method.__bound = method.bind(target));
+};

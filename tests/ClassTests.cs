@@ -63,7 +63,7 @@ namespace N {
 		[Fact]
 		public void ConstructorsAndBaseConstructors()
 		{
-			Assert.Equal("1,2,1,9,4,2,14,6,5", Cs2js.Results(9, @"
+			Assert.Equal("1,2,1,9,4,2,14,6,5,3,8", Cs2js.Results(11, @"
 namespace N {
 	public class Base {
 		public int v;
@@ -76,6 +76,13 @@ namespace N {
 		public Child(int a, int b) : base(a + b) { w = a; }
 		public Child(int a) : this(a, 1) { }
 	}
+	public class Clock {
+		public int start;
+		static Clock() { }
+		public Clock() { start = 3; }
+		public Clock(int s) { start = s; }
+	}
+	public class Alarm : Clock { }
 	public class Plain : Base {
 		public int z = 9;
 	}
@@ -94,7 +101,7 @@ namespace N {
 			Late l = new Late();
 			Late k = new Late();
 			Child d = new Child(5);
-			r = new int[] { c.v, c.w, p.v, p.z, l.mine, Late.shared, l.Both() - 10, d.v, d.w };
+			r = new int[] { c.v, c.w, p.v, p.z, l.mine, Late.shared, l.Both() - 10, d.v, d.w, new Alarm().start, new Clock(8).start };
 		}
 	}
 }"));

@@ -38,7 +38,7 @@ namespace N {
 		[Fact]
 		public void EventsWithADelegateOutsideTheClass()
 		{
-			Assert.Equal("3,6,1", Cs2js.Results(3, @"
+			Assert.Equal("3,6,1,7,13", Cs2js.Results(5, @"
 namespace N {
 	public delegate void Changed(int value);
 	public class Meter {
@@ -51,6 +51,11 @@ namespace N {
 		private int count;
 		public event Changed Knocked { add { count = count + 1; } remove { count = count - 1; } }
 		public int Count() { return count; }
+	}
+	public class Tally {
+		public int sum;
+		public Tally(Meter m) { m.Moved += Take; }
+		public void Take(int v) { sum = sum + v; }
 	}
 	public class P {
 		public static int[] r;
@@ -72,7 +77,15 @@ namespace N {
 			g.Knocked += Add;
 			g.Knocked += Times;
 			g.Knocked -= Add;
-			r = new int[] { seen, resets, g.Count() };
+			Meter n = new Meter();
+			Tally a = new Tally(n), b = new Tally(new Meter());
+			n.Moved += b.Take;
+			n.Move(3);
+			n.Moved -= b.Take;
+			n.Move(4);
+			Changed take = b.Take;
+			take(10);
+			r = new int[] { seen, resets, g.Count(), a.sum, b.sum };
 		}
 	}
 }"));

@@ -7,9 +7,9 @@ namespace Converter.Tests
 		[Fact]
 		public void StatementsRunAsInCSharp()
 		{
-			Assert.Equal("-1,0,1,12,33,12,30,-9,101,102,7,2", Cs2js.Results(12, @"
+			Assert.Equal("-1,0,1,12,33,12,30,-9,101,102,7,2,4", Cs2js.Results(13, @"
 namespace N {
-	public class Fail : System.Exception { }
+	public class Fail : System.Exception { public int code; }
 	public class P {
 		public static int[] r;
 		public static int Classify(int n) { if(n < 0) { return -1; } else if(n == 0) return 0; else { } return 1; }
@@ -43,10 +43,18 @@ namespace N {
 			try { throw new Fail(); } catch { s += 5; }
 			return s;
 		}
+		public static int Rethrow(int n) {
+			try { throw new Fail(); } catch(Fail f) { f.code = n; throw; }
+		}
+		public static int Again(int n) {
+			try {
+				try { return Rethrow(n); } catch { throw; }
+			} catch(Fail e) { return e.code; } catch(System.Exception e) { return -1; }
+		}
 		public static void Nothing() { return; }
 		public static void Main(string[] args) {
 			Nothing();
-			r = new int[] { Classify(-5), Classify(0), Classify(7), Sum(5), Loop(3), Pick(2), Pick(3), Pick(8), Guard(1), Guard(5), Pairs(), 2 };
+			r = new int[] { Classify(-5), Classify(0), Classify(7), Sum(5), Loop(3), Pick(2), Pick(3), Pick(8), Guard(1), Guard(5), Pairs(), 2, Again(4) };
 		}
 	}
 }"));
@@ -55,8 +63,9 @@ namespace N {
 		[Fact]
 		public void UnsupportedStatementIsAnErrorLineAndConversionGoesOn()
 		{
-			var result = Cs2js.Convert("namespace N {\n\tpublic class A {\n\t\tpublic int t;\n\t\tpublic void W(int[] items) {\n\t\t\tforeach(int i in items) { t += i; }\n\t\t\tt = 1;\n\t\t}\n\t\tpublic abstract void X();\n\t}\n}");
+			var result = Cs2js.Convert("namespace N {\n\tpublic class A {\n\t\tpublic int t;\n\t\tpublic void W(int[] items) {\n\t\t\tforeach(int i in items) { t += i; }\n\t\t\tt = 1;\n\t\t\ttry { } catch(System.Exception e) { } catch { }\n\t\t}\n\t\tpublic abstract void X();\n\t}\n}");
 			Assert.Contains("in0.cs(5,4): error: Unsupported statement: ForeachStatement", result.Output);
+			Assert.Contains("in0.cs(7,42): error: Unsupported statement: CatchClause", result.Output);
 			Assert.Contains("/*ForeachStatement*/", result.Js);
 			Assert.Contains("this.t = 1;", result.Js);
 			Assert.Contains("this.X_1 = function() {};", result.Js);
