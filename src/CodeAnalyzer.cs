@@ -92,10 +92,11 @@ namespace Converter {
 						
 						MemoryStream stream_code = currentClass.Value.Code.BaseStream as MemoryStream; currentClass.Value.Code.Flush(); stream_code.Flush(); stream_code.Close();
 						byte[] data_code = stream_code.ToArray();
-						// The constructor function is emitted when there is instance code, and
-						// also when there is no static code at all. That way a class that is empty
-						// or holds only instance members still gets a JavaScript constructor.
-						if(!(data_static.Length > 0) || data_code.Length > 0) {
+						// The constructor function is emitted when there is instance code, when
+						// there is no static code at all, and for a base class. That way a class
+						// that is empty, holds only instance members or is derived from still gets
+						// a JavaScript constructor.
+						if(!(data_static.Length > 0) || data_code.Length > 0 || codeStructure.Namespaces.Values.Any(n => n.Classes.Values.Any(c => c.BaseType == currentClass.Value))) {
 							if(!firstAccessStatic) {
 								output.WriteLine(",");
 							} else {
@@ -1762,8 +1763,9 @@ namespace Converter {
 		}
 		/// <summary>
 		/// Returns the JavaScript expression for the object that owns a member. A local target is
-		/// its variable name. A static member is "&lt;ns&gt;.__static__&lt;class&gt;". An instance
-		/// member of the class being written is "this". A member of another class reached from
+		/// its variable name. A static member is "&lt;ns&gt;.__static__&lt;class&gt;" of the class
+		/// that declares it. An instance member of the class being written is "this", and one
+		/// reached through "base" is "this.__proto__". A member of another class reached from
 		/// static code is that class's static object.
 		/// </summary>
 		public string GetReference(ResolveResult resolved, AstNode code = null) {
@@ -1790,6 +1792,10 @@ namespace Converter {
 				// A value computed by the target expression (a call, a new object, a property, an
 				// element) is written as makeExpression writes that expression.
 				Expression targetExpression = getTargetExpression(code);
+				// A static member is in the static object of the class that declares it, also where
+				// it is reached through a derived class or from an instance method.
+				IMember member = GetMethod(resolved, code) ?? (resolved as MemberResolveResult)?.Member;
+				IType owner = (member?.IsStatic == true) ? member.DeclaringType : target.Type;
 				if(target != resolved && targetExpression != null && !(target is TypeResolveResult) && !(target is ThisResolveResult)) {
 					return getExpressionText(targetExpression);
 				} else if(target is LocalResolveResult) {
@@ -1798,8 +1804,11 @@ namespace Converter {
 					return GetSafeName(target.Type.Namespace) + "." + GetSafeName(GetRealName(target.Type));
 				} else if(target is MemberResolveResult) {
 					return GetReference(target, code) + "." + GetSafeName((target as MemberResolveResult).Member.Name);
-				} else if(target is TypeResolveResult || currentStaticOrConst || currentNamespace.Name != target.Type.Namespace || currentClass.Name != GetRealName(target.Type)) {
-					return GetSafeName(target.Type.Namespace) + "." + GetSafeName("__static__" + GetRealName(target.Type));
+				} else if(target is ThisResolveResult && (target as ThisResolveResult).CausesNonVirtualInvocation) {
+					// "base." reaches the base class object that the constructor put in __proto__.
+					return "this.__proto__";
+				} else if(target is TypeResolveResult || currentStaticOrConst || member?.IsStatic == true || currentNamespace.Name != target.Type.Namespace || currentClass.Name != GetRealName(target.Type)) {
+					return GetSafeName(owner.Namespace) + "." + GetSafeName("__static__" + GetRealName(owner));
 				} else {
 					return "this";
 				}
@@ -1851,6 +1860,10 @@ namespace Converter {
 									match = false;
 									break;
 								}
+							}
+							// A method with more parameters than the base method is another overload.
+							if(enu.MoveNext()) {
+								match = false;
 							}
 							enu.Dispose();
 							if(!match)

@@ -29,17 +29,20 @@ namespace N {
 		[Fact]
 		public void MethodsOverloadsOverridesDefaultsAndAliases()
 		{
-			Assert.Equal("9,9,4,1,5,12,11,2 2,4", Cs2js.Eval(Cs2js.Elements(8) + " + ' ' + N.__static__Api.next(1) + ',' + new N.Api(0).half(8)", @"
+			Assert.Equal("9,9,4,1,5,12,11,2,3,70 2,4", Cs2js.Eval(Cs2js.Elements(10) + " + ' ' + N.__static__Api.next(1) + ',' + new N.Api(0).half(8)", @"
 namespace N {
 	public class Shape {
 		public virtual int Area() { return 0; }
 		public int Name() { return 1; }
+		public virtual int Scale(int a) { return a; }
+		public virtual int Scale(int a, int b) { return a + b; }
 	}
 	public class Square : Shape {
 		public int side;
 		public Square(int s) { side = s; }
 		public override int Area() { return side * side; }
 		public new int Name() { return 4; }
+		public override int Scale(int a, int b) { return base.Scale(a, b) * 10; }
 	}
 	public class Api {
 		[JavascriptName(""next"")]
@@ -54,7 +57,7 @@ namespace N {
 		public static void Main(string[] args) {
 			Square sq = new Square(3);
 			Shape sh = sq;
-			r = new int[] { sq.Area(), sh.Area(), sq.Name(), sh.Name(), Api.Add(2, 3), Api.Add(5), Api.Add(1, 4, 6), Api.Next(1) };
+			r = new int[] { sq.Area(), sh.Area(), sq.Name(), sh.Name(), Api.Add(2, 3), Api.Add(5), Api.Add(1, 4, 6), Api.Next(1), sh.Scale(3), sh.Scale(3, 4) };
 		}
 	}
 }"));
@@ -63,7 +66,7 @@ namespace N {
 		[Fact]
 		public void ConstructorsAndBaseConstructors()
 		{
-			Assert.Equal("1,2,1,9,4,2,14,6,5,3,8", Cs2js.Results(11, @"
+			Assert.Equal("1,2,1,9,4,2,14,6,5,3,8,11", Cs2js.Results(12, @"
 namespace N {
 	public class Base {
 		public int v;
@@ -93,6 +96,13 @@ namespace N {
 		public static int Bump() { return shared * 10; }
 		public int Both() { return Bump() + mine; }
 	}
+	public class Counter {
+		public static int made;
+		public static void Made() { made = made + 1; }
+	}
+	public class Counted : Counter {
+		public Counted() { Made(); made = made + 10; }
+	}
 	public class P {
 		public static int[] r;
 		public static void Main(string[] args) {
@@ -101,7 +111,8 @@ namespace N {
 			Late l = new Late();
 			Late k = new Late();
 			Child d = new Child(5);
-			r = new int[] { c.v, c.w, p.v, p.z, l.mine, Late.shared, l.Both() - 10, d.v, d.w, new Alarm().start, new Clock(8).start };
+			Counted counted = new Counted();
+			r = new int[] { c.v, c.w, p.v, p.z, l.mine, Late.shared, l.Both() - 10, d.v, d.w, new Alarm().start, new Clock(8).start, Counted.made };
 		}
 	}
 }"));

@@ -38,7 +38,7 @@ namespace N {
 		[Fact]
 		public void EventsWithADelegateOutsideTheClass()
 		{
-			Assert.Equal("3,6,1,7,13", Cs2js.Results(5, @"
+			Assert.Equal("3,6,1,7,13,7", Cs2js.Results(6, @"
 namespace N {
 	public delegate void Changed(int value);
 	public class Meter {
@@ -54,7 +54,9 @@ namespace N {
 	}
 	public class Tally {
 		public int sum;
-		public Tally(Meter m) { m.Moved += Take; }
+		public static int all;
+		public Tally(Meter m) { m.Moved += Take; m.Moved += Count; }
+		public static void Count(int v) { all = all + v; }
 		public void Take(int v) { sum = sum + v; }
 	}
 	public class P {
@@ -85,7 +87,7 @@ namespace N {
 			n.Move(4);
 			Changed take = b.Take;
 			take(10);
-			r = new int[] { seen, resets, g.Count(), a.sum, b.sum };
+			r = new int[] { seen, resets, g.Count(), a.sum, b.sum, Tally.all };
 		}
 	}
 }"));
