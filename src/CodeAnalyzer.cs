@@ -262,7 +262,7 @@ namespace Converter {
 			// are skipped. The loop does not check whether that base is an interface.
 			foreach(AstType baseType in code.BaseTypes) {
 				if(baseType is SimpleType) {
-					IType baseResolved = (resolver.Resolve(baseType as SimpleType) as TypeResolveResult).Type;
+					IType baseResolved = (resolver.Resolve(baseType) as TypeResolveResult).Type;
 					currentClass.BaseType = codeStructure[baseResolved.Namespace][GetRealName(baseResolved)];
 					baseFound = true;
 					break;
@@ -277,14 +277,14 @@ namespace Converter {
 			// makeMethod can find it and write a forwarding function.
 			foreach(AstNode child in code.Children) {
 				if(child is MethodDeclaration) {
-					foreach(AttributeSection attributeSection in (child as MethodDeclaration as EntityDeclaration).Attributes) {
+					foreach(AttributeSection attributeSection in (child as MethodDeclaration).Attributes) {
 						foreach(var attribute in attributeSection.Attributes) {
 							if(attribute.Type is SimpleType && (attribute.Type as SimpleType).Identifier == "JavascriptName") {
 								Expression javascriptName = attribute.Arguments.First();
 								if(javascriptName is PrimitiveExpression) {
 									// Only a literal argument is taken, and the first matching
 									// attribute wins.
-									codeStructure[GetMethod(resolver.Resolve(child), child as MethodDeclaration)] = (javascriptName as PrimitiveExpression).Value.ToString();
+									codeStructure[GetMethod(resolver.Resolve(child), child)] = (javascriptName as PrimitiveExpression).Value.ToString();
 									break;
 								}
 							}
@@ -380,7 +380,7 @@ namespace Converter {
 		/// method gets its own id.
 		/// </summary>
 		private void makeMethod(MethodDeclaration code, int level = 0) {
-			currentStaticOrConst = (code.Modifiers & (ICSharpCode.NRefactory.CSharp.Modifiers.Static | ICSharpCode.NRefactory.CSharp.Modifiers.Const)) != 0;
+			currentStaticOrConst = (code.Modifiers & (Modifiers.Static | Modifiers.Const)) != 0;
 			bool hidesInherited = (code.Modifiers & Modifiers.New) != 0;
 			StreamWriter oldOutput = output;
 			output = currentStaticOrConst ? currentClass.StaticCode : currentClass.Code;
@@ -424,7 +424,7 @@ namespace Converter {
 				output.WriteLine(";");
 			}
 			
-			IMethod method = GetMethod(resolver.Resolve(code), code as MethodDeclaration);
+			IMethod method = GetMethod(resolver.Resolve(code), code);
 			// When a JavascriptName alias exists, a second function under that name forwards every
 			// argument to the name with the id.
 			string alternativeName = codeStructure[method];
@@ -553,7 +553,7 @@ namespace Converter {
 		/// with a default value.
 		/// </summary>
 		private void makeProperty(PropertyDeclaration code, int level = 0) {
-			currentStaticOrConst = (code.Modifiers & (ICSharpCode.NRefactory.CSharp.Modifiers.Static | ICSharpCode.NRefactory.CSharp.Modifiers.Const)) != 0;
+			currentStaticOrConst = (code.Modifiers & (Modifiers.Static | Modifiers.Const)) != 0;
 			StreamWriter oldOutput = output;
 			output = currentStaticOrConst ? currentClass.StaticCode : currentClass.Code;
 			bool isFirstAccess = true;
@@ -614,7 +614,7 @@ namespace Converter {
 					output.WriteLine("{");
 					indent(level + 1);
 					output.Write("return ");
-					output.WriteLine(GetReference(resolver.Resolve(code), code as PropertyDeclaration));
+					output.WriteLine(GetReference(resolver.Resolve(code), code));
 					output.WriteLine(".__getterHidden__" + name + ";");
 					indent(level);
 					output.Write("}");
@@ -644,7 +644,7 @@ namespace Converter {
 				if(hideVariable) {
 					output.WriteLine("{");
 					indent(level + 1);
-					output.WriteLine(GetReference(resolver.Resolve(code), code as PropertyDeclaration));
+					output.WriteLine(GetReference(resolver.Resolve(code), code));
 					output.WriteLine(".__getterHidden__" + name + " = value;");
 					indent(level);
 					output.Write("}");
@@ -662,7 +662,7 @@ namespace Converter {
 		/// functions. Raising calls every stored handler in order with the delegate's parameters.
 		/// </summary>
 		private void makeEvent(EventDeclaration code, int level = 0) {
-			currentStaticOrConst = (code.Modifiers & (ICSharpCode.NRefactory.CSharp.Modifiers.Static | ICSharpCode.NRefactory.CSharp.Modifiers.Const)) != 0;
+			currentStaticOrConst = (code.Modifiers & (Modifiers.Static | Modifiers.Const)) != 0;
 			StreamWriter oldOutput = output;
 			output = currentStaticOrConst ? currentClass.StaticCode : currentClass.Code;
 			bool isFirstAccess = true;
@@ -767,7 +767,7 @@ namespace Converter {
 		/// no handler array and no raise function.
 		/// </summary>
 		private void makeEvent(CustomEventDeclaration code, int level = 0) {
-			currentStaticOrConst = (code.Modifiers & (ICSharpCode.NRefactory.CSharp.Modifiers.Static | ICSharpCode.NRefactory.CSharp.Modifiers.Const)) != 0;
+			currentStaticOrConst = (code.Modifiers & (Modifiers.Static | Modifiers.Const)) != 0;
 			StreamWriter oldOutput = output;
 			output = currentStaticOrConst ? currentClass.StaticCode : currentClass.Code;
 			bool isFirstAccess = true;
@@ -1058,7 +1058,7 @@ namespace Converter {
 						literalValue = ((decimal)(code as PrimitiveExpression).Value).ToString(CultureInfo.InvariantCulture);
 						break;
 					case "String":
-						literalValue = ((code as PrimitiveExpression) as PrimitiveExpression).LiteralValue;
+						literalValue = (code as PrimitiveExpression).LiteralValue;
 						break;
 					default:
 						literalValue = (code as PrimitiveExpression).LiteralValue;
@@ -1842,16 +1842,16 @@ namespace Converter {
 					return (member as LocalResolveResult).Variable.Name;
 				}
 			}
-			if(iMember != null && iMember is IMethod) {
+			if(iMember is IMethod) {
 				if(overrides && (iMember as IMethod).IsOverride) {
 					CodeStructure.Class from = codeStructure[iMember.Namespace][GetRealName(iMember.DeclaringType)];
 					while(from.BaseType != null) {
 						from = from.BaseType;
 						
 						foreach(KeyValuePair<IMethod, int> kvp in from.MethodIds) {
-							if(kvp.Key.Name != (iMember as IMethod).Name)
+							if(kvp.Key.Name != iMember.Name)
 								continue;
-							if(kvp.Key.ReturnType.ReflectionName != (iMember as IMethod).ReturnType.ReflectionName)
+							if(kvp.Key.ReturnType.ReflectionName != iMember.ReturnType.ReflectionName)
 								continue;
 							bool match = true;
 							var enu = (iMember as IMethod).Parameters.GetEnumerator();
@@ -1896,8 +1896,8 @@ namespace Converter {
 				return "/*CANNOT REFERENCE*/";
 			} else {
 				if(iMember is IMethod) {
-					string memberNamespace = (iMember as IMethod).Namespace;
-					string memberClass = GetRealName((iMember as IMethod).DeclaringType);
+					string memberNamespace = iMember.Namespace;
+					string memberClass = GetRealName(iMember.DeclaringType);
 					return GetSafeName(iMember.Name + "_" + codeStructure[memberNamespace][memberClass][iMember as IMethod]);
 				} else {
 					return GetSafeName(iMember.Name);
