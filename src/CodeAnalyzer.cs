@@ -332,13 +332,12 @@ namespace Converter {
 				isFirstAccess = currentClass.FirstAccess;
 				currentClass.FirstAccess = false;
 			}
-			IEnumerator<VariableInitializer> varInit = code.Variables.GetEnumerator();
-			while(varInit.MoveNext()) {
+			foreach(VariableInitializer varInit in code.Variables) {
 				if(!isFirstAccess) {
 					output.WriteLine(",");
 				}
 			
-				string fieldName = varInit.Current.Name;
+				string fieldName = varInit.Name;
 				indent(level);
 				if(currentStaticOrConst) {
 					output.Write(fieldName + " : ");
@@ -348,7 +347,7 @@ namespace Converter {
 			
 				// With no initializer, a field gets a JavaScript default: false for bool, 0 for
 				// numeric types, and null otherwise.
-				if(varInit.Current.Initializer == Expression.Null) {
+				if(varInit.Initializer == Expression.Null) {
 					bool foundType = false;
 					foreach(AstNode child in code.Children) {
 						if(child is PrimitiveType) {
@@ -362,7 +361,7 @@ namespace Converter {
 						output.Write(getDefaultValue());
 					}
 				} else {
-					makeExpression(varInit.Current.Initializer);
+					makeExpression(varInit.Initializer);
 				}
 				if(!currentStaticOrConst) {
 					output.WriteLine(";");
@@ -370,7 +369,6 @@ namespace Converter {
 				// Each declarator of a static field is an entry of its own in the object literal.
 				isFirstAccess = !currentStaticOrConst;
 			}
-			varInit.Dispose();
 			
 			output = oldOutput;
 		}
@@ -671,7 +669,6 @@ namespace Converter {
 				currentClass.FirstAccess = false;
 			}
 			
-			string declarationName = null;
 			foreach(VariableInitializer event1 in code.Variables) {
 				if(!isFirstAccess) {
 					output.WriteLine(",");
@@ -679,10 +676,9 @@ namespace Converter {
 				
 				indent(level);
 				if(currentStaticOrConst) {
-					// declarationName is never assigned, so the event's own name is always used.
-					output.Write("__eventHandler__" + (declarationName ?? event1.Name) + " : []");
+					output.Write("__eventHandler__" + event1.Name + " : []");
 				} else {
-					output.Write("this.__eventHandler__" + (declarationName ?? event1.Name) + " = []");
+					output.Write("this.__eventHandler__" + event1.Name + " = []");
 				}
 				if(currentStaticOrConst) {
 					output.WriteLine(",");
@@ -692,14 +688,14 @@ namespace Converter {
 				
 				indent(level);
 				if(currentStaticOrConst) {
-					output.Write("__addEvent__" + (declarationName ?? event1.Name) + " : function(value) ");
+					output.Write("__addEvent__" + event1.Name + " : function(value) ");
 				} else {
-					output.Write("this.__addEvent__" + (declarationName ?? event1.Name) + " = function(value) ");
+					output.Write("this.__addEvent__" + event1.Name + " = function(value) ");
 				}
 				output.WriteLine("{");
 				indent(level + 1);
 				output.Write(GetReference(resolver.Resolve(event1), event1));
-				output.WriteLine(".__eventHandler__" + (declarationName ?? event1.Name) + ".push(value);");
+				output.WriteLine(".__eventHandler__" + event1.Name + ".push(value);");
 				indent(level);
 				output.Write("}");
 				if(currentStaticOrConst) {
@@ -710,20 +706,20 @@ namespace Converter {
 				
 				indent(level);
 				if(currentStaticOrConst) {
-					output.Write("__removeEvent__" + (declarationName ?? event1.Name) + " : function(value) ");
+					output.Write("__removeEvent__" + event1.Name + " : function(value) ");
 				} else {
-					output.Write("this.__removeEvent__" + (declarationName ?? event1.Name) + " = function(value) ");
+					output.Write("this.__removeEvent__" + event1.Name + " = function(value) ");
 				}
 				output.WriteLine("{");
 				indent(level + 1);
 				// Removal deletes one occurrence of the handler at its indexOf position, and
 				// nothing when the handler is absent.
 				output.Write("if(" + GetReference(resolver.Resolve(event1), event1));
-				output.Write(".__eventHandler__" + (declarationName ?? event1.Name) + ".indexOf(value) >= 0) ");
+				output.Write(".__eventHandler__" + event1.Name + ".indexOf(value) >= 0) ");
 				output.Write(GetReference(resolver.Resolve(event1), event1));
-				output.Write(".__eventHandler__" + (declarationName ?? event1.Name) + ".splice(");
+				output.Write(".__eventHandler__" + event1.Name + ".splice(");
 				output.Write(GetReference(resolver.Resolve(event1), event1));
-				output.WriteLine(".__eventHandler__" + (declarationName ?? event1.Name) + ".indexOf(value), 1);");
+				output.WriteLine(".__eventHandler__" + event1.Name + ".indexOf(value), 1);");
 				indent(level);
 				output.Write("}");
 				if(currentStaticOrConst) {
@@ -734,9 +730,9 @@ namespace Converter {
 				
 				indent(level);
 				if(currentStaticOrConst) {
-					output.Write((declarationName ?? event1.Name) + " : function(");
+					output.Write(event1.Name + " : function(");
 				} else {
-					output.Write("this." + (declarationName ?? event1.Name) + " = function(");
+					output.Write("this." + event1.Name + " = function(");
 				}
 				IVariable[] param = (resolver.Resolve(code.ReturnType) as TypeResolveResult).Type.GetDelegateInvokeMethod().Parameters.ToArray();
 				outputArguments(param);
@@ -744,11 +740,11 @@ namespace Converter {
 				indent(level + 1);
 				output.Write("for(var i in ");
 				output.Write(GetReference(resolver.Resolve(event1), event1));
-				output.Write(".__eventHandler__" + (declarationName ?? event1.Name));
+				output.Write(".__eventHandler__" + event1.Name);
 				output.WriteLine(")");
 				indent(level + 2);
 				output.Write(GetReference(resolver.Resolve(event1), event1));
-				output.Write(".__eventHandler__" + (declarationName ?? event1.Name) + "[i](");
+				output.Write(".__eventHandler__" + event1.Name + "[i](");
 				outputArguments(param);
 				output.WriteLine(");");
 				indent(level);
@@ -1384,7 +1380,6 @@ namespace Converter {
 					makeExpression(right);
 					output.Write(")");
 				} else if(hasAccessors(resolvedLeft)) {
-					resolvedLeft = resolver.Resolve(left);
 					makeExpression(left);
 					output.Write("(");
 					string interiorName = (resolvedLeft is MemberResolveResult) ? (resolvedLeft as MemberResolveResult).Member.Name : null;

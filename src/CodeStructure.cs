@@ -39,8 +39,7 @@ namespace Converter
 
 			public bool TryGetMethodId(IMethod method, out int id)
 			{
-				bool found = MethodIds.TryGetValue(method, out id);
-				if (found)
+				if (MethodIds.TryGetValue(method, out id))
 				{
 					return true;
 				}
@@ -53,8 +52,7 @@ namespace Converter
 					// name staying "methodDefinition".
 					var field = typeof(SpecializedMethod).GetField("methodDefinition", BindingFlags.Instance | BindingFlags.NonPublic);
 					var innerMethod = field.GetValue(method) as IMethod;
-					found = MethodIds.TryGetValue(innerMethod, out id);
-					return found;
+					return MethodIds.TryGetValue(innerMethod, out id);
 				}
 
 				return false;
