@@ -461,9 +461,9 @@ namespace Converter {
 			output = currentClass.Code;
 			indent(level);
 			ResolveResult member = resolver.Resolve(code);
-			IMethod method1 = (member as MemberResolveResult).Member as IMethod;
-			string memberName = GetMemberName(member, method1, code, false);
-			currentClass.Constructors.Add(method1);
+			IMethod constructor = (member as MemberResolveResult).Member as IMethod;
+			string memberName = GetMemberName(member, constructor, code, false);
+			currentClass.Constructors.Add(constructor);
 			output.Write("this.__constructor__" + memberName + " = function(");
 			outputParameters(code.Children);
 			output.Write(") ");
@@ -485,8 +485,8 @@ namespace Converter {
 					outputArguments(code.Initializer.Arguments, true);
 					output.WriteLine(");");
 				} else {
-					IMethod method2 = GetMethod(resolver.Resolve(code.Initializer));
-					int parentOverload = currentClass.BaseType[method2];
+					IMethod baseConstructor = GetMethod(resolver.Resolve(code.Initializer));
+					int parentOverload = currentClass.BaseType[baseConstructor];
 					
 					indent(2);
 					output.Write("this.__proto__ = new ");
@@ -565,11 +565,11 @@ namespace Converter {
 			
 			// This scratch writer is not returned to any pool. Its bytes are copied in only when
 			// the rendered getter is kept.
-			StreamWriter ms = new StreamWriter(new MemoryStream());
-			StreamWriter oldOutMS = output;
-			output = ms;
+			StreamWriter getterOutput = new StreamWriter(new MemoryStream());
+			StreamWriter memberOutput = output;
+			output = getterOutput;
 			bool hideVariable = code.Getter == Accessor.Null || !makeStatement(code.Getter.Body, level);
-			output = oldOutMS;
+			output = memberOutput;
 			string name = code.Name;
 			if(hideVariable) {
 				indent(level);
@@ -618,8 +618,8 @@ namespace Converter {
 					output.Write("}");
 				} else {
 					output.Flush();
-					ms.Flush();
-					byte[] data = (ms.BaseStream as MemoryStream).ToArray();
+					getterOutput.Flush();
+					byte[] data = (getterOutput.BaseStream as MemoryStream).ToArray();
 					output.BaseStream.Write(data, 0, data.Length);
 				}
 				if(!currentStaticOrConst) {
@@ -669,16 +669,16 @@ namespace Converter {
 				currentClass.FirstAccess = false;
 			}
 			
-			foreach(VariableInitializer event1 in code.Variables) {
+			foreach(VariableInitializer variable in code.Variables) {
 				if(!isFirstAccess) {
 					output.WriteLine(",");
 				}
 				
 				indent(level);
 				if(currentStaticOrConst) {
-					output.Write("__eventHandler__" + event1.Name + " : []");
+					output.Write("__eventHandler__" + variable.Name + " : []");
 				} else {
-					output.Write("this.__eventHandler__" + event1.Name + " = []");
+					output.Write("this.__eventHandler__" + variable.Name + " = []");
 				}
 				if(currentStaticOrConst) {
 					output.WriteLine(",");
@@ -688,14 +688,14 @@ namespace Converter {
 				
 				indent(level);
 				if(currentStaticOrConst) {
-					output.Write("__addEvent__" + event1.Name + " : function(value) ");
+					output.Write("__addEvent__" + variable.Name + " : function(value) ");
 				} else {
-					output.Write("this.__addEvent__" + event1.Name + " = function(value) ");
+					output.Write("this.__addEvent__" + variable.Name + " = function(value) ");
 				}
 				output.WriteLine("{");
 				indent(level + 1);
-				output.Write(GetReference(resolver.Resolve(event1), event1));
-				output.WriteLine(".__eventHandler__" + event1.Name + ".push(value);");
+				output.Write(GetReference(resolver.Resolve(variable), variable));
+				output.WriteLine(".__eventHandler__" + variable.Name + ".push(value);");
 				indent(level);
 				output.Write("}");
 				if(currentStaticOrConst) {
@@ -706,20 +706,20 @@ namespace Converter {
 				
 				indent(level);
 				if(currentStaticOrConst) {
-					output.Write("__removeEvent__" + event1.Name + " : function(value) ");
+					output.Write("__removeEvent__" + variable.Name + " : function(value) ");
 				} else {
-					output.Write("this.__removeEvent__" + event1.Name + " = function(value) ");
+					output.Write("this.__removeEvent__" + variable.Name + " = function(value) ");
 				}
 				output.WriteLine("{");
 				indent(level + 1);
 				// Removal deletes one occurrence of the handler at its indexOf position, and
 				// nothing when the handler is absent.
-				output.Write("if(" + GetReference(resolver.Resolve(event1), event1));
-				output.Write(".__eventHandler__" + event1.Name + ".indexOf(value) >= 0) ");
-				output.Write(GetReference(resolver.Resolve(event1), event1));
-				output.Write(".__eventHandler__" + event1.Name + ".splice(");
-				output.Write(GetReference(resolver.Resolve(event1), event1));
-				output.WriteLine(".__eventHandler__" + event1.Name + ".indexOf(value), 1);");
+				output.Write("if(" + GetReference(resolver.Resolve(variable), variable));
+				output.Write(".__eventHandler__" + variable.Name + ".indexOf(value) >= 0) ");
+				output.Write(GetReference(resolver.Resolve(variable), variable));
+				output.Write(".__eventHandler__" + variable.Name + ".splice(");
+				output.Write(GetReference(resolver.Resolve(variable), variable));
+				output.WriteLine(".__eventHandler__" + variable.Name + ".indexOf(value), 1);");
 				indent(level);
 				output.Write("}");
 				if(currentStaticOrConst) {
@@ -730,21 +730,21 @@ namespace Converter {
 				
 				indent(level);
 				if(currentStaticOrConst) {
-					output.Write(event1.Name + " : function(");
+					output.Write(variable.Name + " : function(");
 				} else {
-					output.Write("this." + event1.Name + " = function(");
+					output.Write("this." + variable.Name + " = function(");
 				}
 				IVariable[] param = (resolver.Resolve(code.ReturnType) as TypeResolveResult).Type.GetDelegateInvokeMethod().Parameters.ToArray();
 				outputArguments(param);
 				output.WriteLine(") {");
 				indent(level + 1);
 				output.Write("for(var i in ");
-				output.Write(GetReference(resolver.Resolve(event1), event1));
-				output.Write(".__eventHandler__" + event1.Name);
+				output.Write(GetReference(resolver.Resolve(variable), variable));
+				output.Write(".__eventHandler__" + variable.Name);
 				output.WriteLine(")");
 				indent(level + 2);
-				output.Write(GetReference(resolver.Resolve(event1), event1));
-				output.Write(".__eventHandler__" + event1.Name + "[i](");
+				output.Write(GetReference(resolver.Resolve(variable), variable));
+				output.Write(".__eventHandler__" + variable.Name + "[i](");
 				outputArguments(param);
 				output.WriteLine(");");
 				indent(level);
@@ -1521,11 +1521,11 @@ namespace Converter {
 				output.Write("new ");
 				// The overload id of the constructor is passed first, then the real arguments,
 				// matching the arguments[0] dispatch in the constructor function.
-				CSharpInvocationResolveResult resolved1 = resolver.Resolve(code) as CSharpInvocationResolveResult;
-				output.Write(GetReference(resolved1, code));
-				string ns = resolved1.Type.Namespace;
-				string ts = GetRealName(resolved1.Type);
-				int overload = codeStructure[ns][ts][resolved1.Member.MemberDefinition as IMethod];
+				CSharpInvocationResolveResult resolved = resolver.Resolve(code) as CSharpInvocationResolveResult;
+				output.Write(GetReference(resolved, code));
+				string ns = resolved.Type.Namespace;
+				string ts = GetRealName(resolved.Type);
+				int overload = codeStructure[ns][ts][resolved.Member.MemberDefinition as IMethod];
 				output.Write("(");
 				output.Write(overload);
 				outputArguments((code as ObjectCreateExpression).Arguments, false);
