@@ -488,7 +488,7 @@ namespace Converter {
 					IMethod baseConstructor = GetMethod(resolver.Resolve(code.Initializer));
 					int parentOverload = currentClass.BaseType[baseConstructor];
 					
-					indent(2);
+					indent(level);
 					output.Write("this.__proto__ = new ");
 					output.Write(GetSafeName(currentClass.BaseType.Namespace.Name));
 					output.Write(".");
